@@ -10,7 +10,7 @@ namespace ChoBulkFileProcessor
     /// Default script templates for bulk operations, which receive only the preview flag and a
     /// folder path.
     /// </summary>
-    [ChoNameValueConfigurationSection("matchFileOpsDefaultScriptSection", Silent = false)]
+    [ChoNameValueConfigurationSection("bulkFileOpsDefaultScriptSection", Silent = false)]
     public class ChoBulkFileOpsDefaultScriptsSettings : ChoConfigurableObject, IChoDefaultScriptSettings
     {
         /// <summary>

@@ -853,19 +853,15 @@ namespace ChoBulkFileProcessor
                 else
                 {
                     // In multi-expression mode each ';'-separated part is applied to the result of
-                    // the previous one. For example, "Trim();ToUpper()" turns " ab " into "AB".
-                    foreach (var expr in ChoStringEx.SplitNTrim(e1.ExprText, ';'))
-                    {
-                        if (expr.StartsWithEx("%%") || expr.StartsWithEx("{{"))
-                            e1.ContextText = ChoStringEx.ExpandProperties(expr, e1.ContextText);
-                        else
-                            e1.ContextText = ChoStringEx.ExpandProperties("~~((string)@this).{0}~~".FormatString(expr), e1.ContextText);
-                    }
+                    // the previous one, as a run applies the Transform text to each new name.
+                    e1.ContextText = ChoFileFolderProcessor.Transform(e1.ContextText, e1.ExprText);
                 }
                 e1.Handled = true;
             };
             form.ExpressionText = txtTransText.Text;
-            form.ShowDialog();
+            // The edited expression replaces the Transform text only when the editor closes with OK.
+            if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                txtTransText.Text = form.ExpressionText;
         }
 
         private void txtPlugInsFolder_TextChanged(object sender, TextChangedEventArgs e)
