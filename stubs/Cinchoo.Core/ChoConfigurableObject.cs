@@ -161,7 +161,7 @@ namespace Cinchoo.Core.Configuration
         /// <summary>
         /// Turns a configured text, or a value set through a binding, into the member's type.
         /// </summary>
-        public static object ConvertTo(object value, Type type)
+        internal static object ConvertTo(object value, Type type)
         {
             if (value == null || type.IsInstanceOfType(value))
                 return value;
