@@ -77,9 +77,9 @@ namespace ChoBulkFileProcessor
 
         public string Save()
         {
-            // The name has one-second resolution, so two saves within the same second produce the
-            // same file name.
-            return Save("Undo_{0}.{1}".FormatString(DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"), "xml"));
+            // The name has millisecond resolution, so a run saved within the same second as the
+            // one before it does not overwrite that run's undo file.
+            return Save("Undo_{0}.{1}".FormatString(DateTime.Now.ToString("yyyyMMdd_HH_mm_ss_fff"), "xml"));
         }
 
         public string Save(string filePath)

@@ -376,8 +376,16 @@ namespace ChoBulkFileProcessor
                 }
 
                 // Normalises relative paths to absolute ones, so the duplicate check compares like
-                // with like.
-                string customFile = Path.GetFullPath(file.Trim());
+                // with like. A text that is no valid path is skipped, as a missing folder is.
+                string customFile;
+                try
+                {
+                    customFile = Path.GetFullPath(file.Trim());
+                }
+                catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException)
+                {
+                    continue;
+                }
 
                 if (Directory.Exists(customFile))
                 {
@@ -519,6 +527,7 @@ namespace ChoBulkFileProcessor
             form.ShowDialog();
             // The editor's XML is written back into the settings once the dialog closes.
             SavePlugInDef(form.ToXml());
+            form.Dispose();
         }
 
         private void SavePlugInDef(string xml)
@@ -785,10 +794,13 @@ namespace ChoBulkFileProcessor
                 {
                     return;
                 }
+                // No keeps the window open and the run going.
+                e.Cancel = true;
+                return;
             }
 
-            // The close is cancelled only when SaveSettings reports an abort. The early return
-            // above skips this prompt when the user confirms closing during a run.
+            // Otherwise the close is cancelled only when SaveSettings reports an abort. The early
+            // return above skips this prompt when the user confirms closing during a run.
             e.Cancel = SaveSettings();
         }
 
