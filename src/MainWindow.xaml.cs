@@ -368,30 +368,30 @@ namespace ChoBulkFileProcessor
                 return;
             }
 
-            foreach (var file in ChoStringEx.SplitNTrim(folders))
+            foreach (var folder in ChoStringEx.SplitNTrim(folders))
             {
-                if (ChoStringEx.IsNullOrWhiteSpace(file))
+                if (ChoStringEx.IsNullOrWhiteSpace(folder))
                 {
                     continue;
                 }
 
                 // Normalises relative paths to absolute ones, so the duplicate check compares like
                 // with like. A text that is no valid path is skipped, as a missing folder is.
-                string customFile;
+                string folderPath;
                 try
                 {
-                    customFile = Path.GetFullPath(file.Trim());
+                    folderPath = Path.GetFullPath(folder.Trim());
                 }
                 catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException)
                 {
                     continue;
                 }
 
-                if (Directory.Exists(customFile))
+                if (Directory.Exists(folderPath))
                 {
-                    if (!FindByValue(lstFolders, customFile))
+                    if (!FindByValue(lstFolders, folderPath))
                     {
-                        lstFolders.Items.Add(customFile);
+                        lstFolders.Items.Add(folderPath);
                     }
                 }
             }
@@ -648,10 +648,10 @@ namespace ChoBulkFileProcessor
         {
             // The selection is copied first, because removing items changes SelectedItems while it
             // is being enumerated.
-            var selColumns = new string[lstFolders.SelectedItems.Count];
-            lstFolders.SelectedItems.CopyTo(selColumns, 0);
+            var selFolders = new string[lstFolders.SelectedItems.Count];
+            lstFolders.SelectedItems.CopyTo(selFolders, 0);
             IsDirty = true;
-            foreach (string item in selColumns)
+            foreach (string item in selFolders)
                 lstFolders.Items.Remove(item);
         }
 
